@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Data;
 
 namespace velvoTix
 {

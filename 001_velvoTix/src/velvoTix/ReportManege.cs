@@ -8,7 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using System.Windows.Forms;
-using velvoTix.Config;
+using static velvoTix.Config;
 
 namespace velvoTix
 {
@@ -903,7 +903,7 @@ namespace velvoTix
                     }
                 }
                 string savepath, savePath;
-                savepath = Config.AppConfig.GetSaveFilePath();
+                savepath = Config.GetSaveFilePath();
                 savepath += "\\" + exportpath;
                 if (!Directory.Exists(savepath))
                 {

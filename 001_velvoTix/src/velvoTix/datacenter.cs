@@ -1,4 +1,7 @@
 using System;
+using System.Data;
+using System.Linq;
+using System.Text;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -111,6 +114,64 @@ namespace velvoTix
         public byte Charage;				// 设备是否正在充电 0=没有;1=正在充电
         public byte InWorkTime;			    // 在工作时间中 0=否;1=是
         public UInt16 Crc;
+    }
+
+    public static class DataCenter
+    {
+        public static string DbConvertToString(object value)
+        {
+            return value == null || value == DBNull.Value ? "" : value.ToString();
+        }
+
+        public static int DbConvertToInt(object value)
+        {
+            int ret;
+            return int.TryParse(DbConvertToString(value), out ret) ? ret : 0;
+        }
+
+        public static DateTime DbConvertToDateTime(object value)
+        {
+            DateTime ret;
+            return DateTime.TryParse(DbConvertToString(value), out ret) ? ret : DateTime.MinValue;
+        }
+
+        public static void SaveToLogFile(string text)
+        {
+            SysMsg.AddMsg(text);
+        }
+
+        //32位 MD5，UTF-8
+        public static string GetMD5_32(string text)
+        {
+            using (MD5 md5 = MD5.Create())
+            {
+                return BaseData.ByteToHexString(md5.ComputeHash(Encoding.UTF8.GetBytes(text ?? "")), "");
+            }
+        }
+
+        //AES 加密，密钥取 key 的 MD5，随机 IV 放在密文前，结果为十六进制
+        public static string Encrypt(string text, string key)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(key));
+                byte[] plain = Encoding.UTF8.GetBytes(text);
+                byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+                return BaseData.ByteToHexString(aes.IV, "") + BaseData.ByteToHexString(cipher, "");
+            }
+        }
+
+        //解密，不是 Encrypt 的结果时抛出异常
+        public static string Decrypt(string text, string key)
+        {
+            byte[] data = BaseData.HexStringToByte(text);
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(key));
+                aes.IV = data.Take(16).ToArray();
+                return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 16, data.Length - 16));
+            }
+        }
     }
 
     public enum UsbRelayDeviceType

@@ -46,7 +46,9 @@ namespace System.Data
             string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().ManifestModule.FullyQualifiedName);
             string LocalRoot = Path.GetPathRoot(dir);
 
-            String SysRoot = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+            string SysFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+            // Mono answers "" for the system folder, and GetPathRoot("") throws.
+            String SysRoot = SysFolder == "" ? "" : Path.GetPathRoot(SysFolder);
 
             // When the executable is on the same drive as the Windows system folder, data goes to
             // the roaming AppData subfolder instead, which is created on demand.
@@ -167,7 +169,7 @@ namespace System.Data
         /// 执行sql语句
         /// </summary>
         /// <returns></returns>
-        public string ExecuteSql(String sqlStr)
+        public string ExecuteSql(String sqlStr, params SQLiteParameter[] parameters)
         {
             using (SQLiteConnection conn = new SQLiteConnection(connStr))
             {
@@ -178,6 +180,7 @@ namespace System.Data
                     DbCommand cmd = conn.CreateCommand();
                     cmd.CommandText = sqlStr;
                     cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddRange(parameters);
                     // Errors come back as the message text; an empty string means success.
                     cmd.ExecuteNonQuery();
                 }
@@ -266,7 +269,7 @@ namespace System.Data
         /// </summary>
         /// <param name="sqlStr"></param>
         /// <returns></returns>
-        public string ExecDataSet(string sqlStr, out DataSet ds)
+        public string ExecDataSet(string sqlStr, out DataSet ds, params SQLiteParameter[] parameters)
         {
             using (SQLiteConnection conn = new SQLiteConnection(connStr))
             {
@@ -279,6 +282,7 @@ namespace System.Data
                     SQLiteCommand cmd = conn.CreateCommand();
                     cmd.CommandText = sqlStr;
                     cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.AddRange(parameters);
 
                     // Each result set the SQL returns becomes a table in ds; on failure ds is an
                     // empty DataSet.
@@ -319,7 +323,7 @@ namespace System.Data
             }
         }
 
-        public bool CheckFiedld(String sql)
+        public bool CheckFiedld(String sql, params SQLiteParameter[] parameters)
         {
             // A SELECT * query is turned into a count by replacing every "*", so it must contain
             // no other asterisks. SQL errors count as zero and return false.
@@ -331,6 +335,7 @@ namespace System.Data
                 using (SQLiteCommand sqlite_cmd = new SQLiteCommand(conn))
                 {
                     sqlite_cmd.CommandText = sql;
+                    sqlite_cmd.Parameters.AddRange(parameters);
                     int iTmp = 0;
                     try
                     {
