@@ -1,11 +1,22 @@
+// Stand-in for the web server that the program embeds (issue 6 fills in the serving part).
 using System;
+using System.Collections.Generic;
 
 namespace System.Net
 {
-    // SKELETON: to be filled in (issue 6)
     class wServerAPI
     {
-        public static void ServerClearHeader() { throw new NotImplementedException(); }
-        public static void ServerAddHeader(string name, string value) { throw new NotImplementedException(); }
+        //本次应答要加的 header
+        static List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
+
+        public static void ServerClearHeader()
+        {
+            headers.Clear();
+        }
+
+        public static void ServerAddHeader(string name, string value)
+        {
+            headers.Add(new KeyValuePair<string, string>(name, value));
+        }
     }
 }
