@@ -7,7 +7,7 @@ namespace System.Net
     class wServerAPI
     {
         //本次应答要加的 header
-        static List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
+        internal static List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
 
         public static void ServerClearHeader()
         {
