@@ -169,10 +169,10 @@ namespace System.Net
                     {
                         //检查用户登录信息
                         string token = req["token"];
-                        bool fromcookie = true;
+                        bool fromcookie = false;
                         if (string.IsNullOrEmpty(token))
                         {
-                            fromcookie = false;
+                            fromcookie = true;
                             if (req.Cookies.Count > 0)
                             {
                                 if (req.Cookies["token"] != null)
