@@ -129,14 +129,15 @@ namespace Tests
             Assert.Equal(1, (int)info["AdminId"]);
             Assert.Equal(15, (int)info["RecordCycle"]);
 
+            //店铺工作时间
+            new System.Data.SqliteHelper(Config.AppConfig.DatabaseFile, false).ExecuteSql("update t_shop set Fstart_time='08:30:00',Fend_time='21:00:00' where Fshop_id=" + shopid);
             RetParameter_t p = Parse<RetParameter_t>(AjaxProcess.VisitorsHandler("", "", "cmd=getsetting&sn=777", ""));
             Assert.Equal(1, p.AckType);
             Assert.Equal(777u, p.Parameter.SN);
             Assert.Equal(new byte[] { 3, 15, 60, 1, 8, 30, 0, 0, 0, 0, 22, 15, 2, 1 }, new[] { p.Parameter.Speed, p.Parameter.RecordCycle, p.Parameter.UploadCycle, p.Parameter.FixedUpload,
                 p.Parameter.UploadTimeHour1, p.Parameter.UploadTimeMinute1, p.Parameter.UploadTimeHour2, p.Parameter.UploadTimeMinute2, p.Parameter.UploadTimeHour3, p.Parameter.UploadTimeMinute3,
                 p.Parameter.UploadTimeHour4, p.Parameter.UploadTimeMinute4, p.Parameter.Model, p.Parameter.DisplayType });
-            //店铺工作时间 00:00:00-23:59:59
-            Assert.Equal(new byte[] { 0, 0, 23, 59 }, new[] { p.Parameter.WorkTimeOpenHour, p.Parameter.WorkTimeOpenMinute, p.Parameter.WorkTimeCloseHour, p.Parameter.WorkTimeCloseMinute });
+            Assert.Equal(new byte[] { 8, 30, 21, 0 }, new[] { p.Parameter.WorkTimeOpenHour, p.Parameter.WorkTimeOpenMinute, p.Parameter.WorkTimeCloseHour, p.Parameter.WorkTimeCloseMinute });
             Assert.Equal(DateTime.Now.Day, p.Parameter.SysDateTimeDay);
 
             //未知 SN 的 getsetting 也登记

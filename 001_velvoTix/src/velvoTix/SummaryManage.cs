@@ -134,7 +134,7 @@ namespace velvoTix
 
                 sql="select regid,Fshop_id,shopcode,shopname,sum(Fin_data) as din,sum(Fout_data) as dout from ("+sql+") as T ";
                 sql+=" left join (select * from t_visitors ";
-                sql+=" where date(Fdate)=date('now')";
+                sql+=" where date(Fdate)=date('now','localtime')";
                 sql+=" ) as B";
                 sql+=" on T.SN=B.Fdevice_sn";
                 sql+=" group by Fshop_id,shopcode,shopname,regid ";//得到当天进出信息
@@ -155,7 +155,7 @@ namespace velvoTix
                 
                 sql="select regid,Fshop_id,shopcode,shopname, sum(Fin_data) as din,sum(Fout_data) as dout from ("+sql+") as T ";
                 sql+=" left join (select * from t_visitors ";
-                sql+=" where date(Fdate)=date('now')";
+                sql+=" where date(Fdate)=date('now','localtime')";
                 sql+=" ) as B";
                 sql+=" on T.SN=B.Fdevice_sn";
                 sql+=" group by Fshop_id,shopcode,shopname,regid";//得到当天进出信息 
