@@ -164,5 +164,24 @@ namespace Tests
             Assert.Equal(3, (int)r["currpage"]);
             Assert.Equal(5, (int)r["data"]["infolist"].Single()["num"]);
         }
+
+        [Fact]
+        public void ManagerSeesOwnAndUnassignedDevices()
+        {
+            Ajax("cmd=adduser", "{\"admin_name\":\"mgr\",\"admin_pwd\":\"pw\",\"admin_role\":\"1\"}");
+            Upload(6001);
+            Upload(6002);
+            Ajax("cmd=editdevice_1", "{\"id\":" + Device("6002")["id"] + "}");
+
+            Cookie = Login("mgr", "pw");
+            Assert.Equal("6001", (string)Device("600")["SN"]);
+            Assert.Empty(Ajax("cmd=getsummarydevicinfos")["data"]["infolist"]);
+            Ajax("cmd=editdevice_1", "{\"id\":" + Device("6001")["id"] + "}");
+            Assert.NotEqual(0, (int)Device("6001")["AdminId"]);
+            Assert.Equal("6001", (string)Ajax("cmd=getsummarydevicinfos")["data"]["infolist"].Single()["SN"]);
+
+            Cookie = Login("admin", "123456");
+            Assert.Equal(2, Ajax("cmd=getdeviclist&keyword=600")["data"]["infolist"].Count());
+        }
     }
 }
