@@ -42,8 +42,6 @@ namespace velvoTix
     //设备管理
     class DevicesManage : ManageBase
     {
-        private static int defaultPageSize = 10;
-
         protected override string GetCreateTableString(string tablename)
         {
             if (tablename == "")
@@ -75,7 +73,7 @@ namespace velvoTix
             strSql += ", Location=@loc, Fadmin_id=@admin where id=@id";
             string errmsg = objHelper.ExecuteSql(strSql, new SQLiteParameter("@shop", info.ShopId), new SQLiteParameter("@ent", info.EntranceId),
                 new SQLiteParameter("@loc", info.Location ?? ""), new SQLiteParameter("@admin", UserManage.currUserInfo.userid), new SQLiteParameter("@id", info.id));
-            return SetResult(errmsg, ref jr);
+            return SetExecResult(errmsg, 9011, ref jr);
         }
 
         //设置 Parameter_t 参数
@@ -89,7 +87,7 @@ namespace velvoTix
                 new SQLiteParameter("@t1", info.UploadTime1 ?? ""), new SQLiteParameter("@t2", info.UploadTime2 ?? ""),
                 new SQLiteParameter("@t3", info.UploadTime3 ?? ""), new SQLiteParameter("@t4", info.UploadTime4 ?? ""),
                 new SQLiteParameter("@model", info.Model), new SQLiteParameter("@dt", info.DisplayType), new SQLiteParameter("@id", info.id));
-            return SetResult(errmsg, ref jr);
+            return SetExecResult(errmsg, 9011, ref jr);
         }
 
         //删除设备
@@ -97,38 +95,12 @@ namespace velvoTix
         {
             SqliteHelper objHelper = new SqliteHelper(Config.AppConfig.DatabaseFile, false);
             string errmsg = objHelper.ExecuteSql("delete from registry where id=@id", new SQLiteParameter("@id", id));
-            return SetResult(errmsg, ref jr);
-        }
-
-        private static bool SetResult(string errmsg, ref JsonResult jr)
-        {
-            if (!string.IsNullOrEmpty(errmsg))
-            {
-                jr.result = 9011;
-                jr.msg = errmsg;
-                return false;
-            }
-            jr.result = 0;
-            jr.code = "R_OK";
-            return true;
+            return SetExecResult(errmsg, 9011, ref jr);
         }
 
         //设备列表 (分页同店铺列表)
         public static bool GetDeviceList(string keyword, string currpage, string pagesize, ref JsonResult jr)
         {
-            int currentpage = 0;
-            int.TryParse(currpage, out currentpage);
-            if (currentpage == 0)
-            {
-                currentpage = 1;
-            }
-            int pagesizeint = 0;
-            int.TryParse(pagesize, out pagesizeint);
-            if (pagesizeint == 0)
-            {
-                pagesizeint = defaultPageSize;
-            }
-
             string strSql = "select * from registry where 1=1 ";
             if (UserManage.currUserInfo.usertype < 2)
             {
@@ -151,22 +123,13 @@ namespace velvoTix
                 return false;
             }
 
-            //超出时取最后一页, 没有记录时为 0
-            DataRowCollection rows = ds.Tables[0].Rows;
-            int totalpagenum = (rows.Count + pagesizeint - 1) / pagesizeint;
-            if (currentpage > totalpagenum)
-            {
-                currentpage = totalpagenum;
-            }
             DeviceList list = new DeviceList();
-            for (int i = Math.Max(0, (currentpage - 1) * pagesizeint); i < rows.Count && i < currentpage * pagesizeint; i++)
+            foreach (DataRow row in GetPageRows(ds.Tables[0], currpage, pagesize, ref jr))
             {
-                DeviceInfo info = ReadDevice(rows[i]);
-                info.num = i + 1;
+                DeviceInfo info = ReadDevice(row);
+                info.num = ds.Tables[0].Rows.IndexOf(row) + 1;
                 list.infolist.Add(info);
             }
-            jr.currpage = currentpage;
-            jr.totalpage = totalpagenum;
             jr.result = 0;
             jr.code = "R_OK";
             jr.data = list;

@@ -44,15 +44,7 @@ namespace velvoTix
             string errmsg = objHelper.ExecuteSql("insert into t_entrance (Fentrance_name,Fshop_id,Fcreate_time) values (@name,@shop,@time)",
                 new SQLiteParameter("@name", entrancename), new SQLiteParameter("@shop", shopid),
                 new SQLiteParameter("@time", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")));
-            if (!string.IsNullOrEmpty(errmsg))
-            {
-                jr.result = 2004;
-                jr.msg = errmsg;
-                return false;
-            }
-            jr.result = 0;
-            jr.code = "R_OK";
-            return true;
+            return SetExecResult(errmsg, 2004, ref jr);
         }
 
         //删除入口
@@ -60,15 +52,7 @@ namespace velvoTix
         {
             SqliteHelper objHelper = new SqliteHelper(Config.AppConfig.DatabaseFile, false);
             string errmsg = objHelper.ExecuteSql("delete from t_entrance where Fentrance_id=@id", new SQLiteParameter("@id", entranceid));
-            if (!string.IsNullOrEmpty(errmsg))
-            {
-                jr.result = 9011;
-                jr.msg = errmsg;
-                return false;
-            }
-            jr.result = 0;
-            jr.code = "R_OK";
-            return true;
+            return SetExecResult(errmsg, 9011, ref jr);
         }
 
         //店铺的入口列表

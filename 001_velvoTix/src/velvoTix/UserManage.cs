@@ -31,8 +31,6 @@ namespace velvoTix
     //用户管理
     class UserManage : ManageBase
     {
-        private static int defaultPageSize = 10;
-
         public static UserInfo currUserInfo;
 
         protected override string GetCreateTableString(string tablename)
@@ -148,64 +146,16 @@ namespace velvoTix
         //用户列表 分页
         public static bool GetUserList(string keyword, string currpage, string pagesize, ref JsonResult jr)
         {
-            int currentpage = 0;
-            int.TryParse(currpage, out currentpage);
-            if (currentpage == 0)
-            {
-                currentpage = 1;
-            }
-            int pagesizeint = 0;
-            int.TryParse(pagesize, out pagesizeint);
-            if (pagesizeint == 0)
-            {
-                pagesizeint = defaultPageSize;
-            }
-
             DataSet objdataset;
             if (!QueryUsers(keyword, out objdataset, ref jr))
             {
                 return false;
             }
-
             UserList strlist = new UserList();
-            //分页
-            int recordcount = 0;
-            int rtncount = 0;
-            while (true)
+            foreach (DataRow row in GetPageRows(objdataset.Tables[0], currpage, pagesize, ref jr))
             {
-                recordcount = 0;
-                for (int i = 0; i < objdataset.Tables[0].Rows.Count; i++)
-                {
-                    recordcount++;
-                    if (recordcount >= (currentpage - 1) * pagesizeint + 1
-                        && recordcount <= currentpage * pagesizeint)
-                    {
-                        strlist.infolist.Add(ReadUser(objdataset.Tables[0].Rows[i]));
-                        rtncount++;
-                    }
-                }
-                //did it ,exit
-                if (rtncount != 0)
-                {
-                    break;
-                }
-                //is first page, exit
-                currentpage = currentpage - 1;
-                if (currentpage < 1)
-                {
-                    break;
-                }
+                strlist.infolist.Add(ReadUser(row));
             }
-
-            //总共页数
-            int totalpagenum = recordcount / pagesizeint;
-            if (recordcount % pagesizeint != 0)
-            {
-                totalpagenum++;
-            }
-
-            jr.currpage = currentpage;
-            jr.totalpage = totalpagenum;
             jr.result = 0;
             jr.code = "R_OK";
             jr.data = strlist;
@@ -270,19 +220,6 @@ namespace velvoTix
             jr.result = 0;
             jr.code = "R_OK";
             jr.data = info;
-            return true;
-        }
-
-        private static bool SetExecResult(string errmsg, int errcode, ref JsonResult jr)
-        {
-            if (!string.IsNullOrEmpty(errmsg))
-            {
-                jr.result = errcode;
-                jr.msg = errmsg;
-                return false;
-            }
-            jr.result = 0;
-            jr.code = "R_OK";
             return true;
         }
     }
