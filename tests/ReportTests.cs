@@ -79,6 +79,16 @@ namespace Tests
         }
 
         [Fact]
+        public void DayTotalsGoToTheReadingsYear()
+        {
+            DateTime last = new DateTime(today.Year - 1, 12, 31, 23, 0, 0);
+            Upload(5102, Rec(last, 3, 1), Rec(last.AddMinutes(30), 2, 2));
+            System.Data.DataSet ds;
+            new System.Data.SqliteHelper(Config.AppConfig.DatabaseFile, false).ExecDataSet("select * from t_sumday_" + last.Year + " where Fdevice_sn='5102'", out ds);
+            Assert.Equal(new[] { 5, 3 }, new[] { (int)(long)ds.Tables[0].Rows.Cast<System.Data.DataRow>().Single()["Fin_data"], (int)(long)ds.Tables[0].Rows[0]["Fout_data"] });
+        }
+
+        [Fact]
         public void SummariesAndTodayCounts()
         {
             JToken shop = Ajax("cmd=getsummaryshopinfos")["data"]["infolist"].Single();

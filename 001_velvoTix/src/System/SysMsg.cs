@@ -64,9 +64,8 @@ namespace System
             if (listMsg.Count > 0)
             {
                 StringBuilder sb = new StringBuilder();
-                // The loop bound is re-read after each RemoveAt while i rises, so one call drains
-                // only about half the queue: with 5 entries it takes 3 and leaves 2.
-                for (int i = 0; i < listMsg.Count; i++)
+                int count = listMsg.Count;
+                for (int i = 0; i < count; i++)
                 {
                     String msg = listMsg[0];
                     listMsg.RemoveAt(0);

@@ -172,8 +172,8 @@ namespace velvoTix
             }
             // Midnight of the reading's day is the value stored as Fdate for new rows.
             DateTime time1 = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
-            // The table follows the current clock year, not the year of the reading.
-            string tablename = "t_sumday_" + DateTime.Now.ToString("yyyy");
+            // The table follows the year of the reading.
+            string tablename = "t_sumday_" + time.ToString("yyyy");
             string sql = string.Format("select * from {0} ", tablename);
             sql += string.Format(" where Fdevice_sn='{0}' ", SqlText(sn));
             // date() compares only the calendar day, so 2024-03-05 14:30 matches a stored
