@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Data.SQLite;
 
 namespace velvoTix
@@ -132,15 +133,7 @@ namespace velvoTix
             {
                 return false;
             }
-            UserList strlist = new UserList();
-            foreach (DataRow row in objdataset.Tables[0].Rows)
-            {
-                strlist.infolist.Add(ReadUser(row));
-            }
-            jr.result = 0;
-            jr.code = "R_OK";
-            jr.data = strlist;
-            return true;
+            return SetUserList(objdataset.Tables[0].Rows.Cast<DataRow>(), ref jr);
         }
 
         //用户列表 分页
@@ -151,8 +144,13 @@ namespace velvoTix
             {
                 return false;
             }
+            return SetUserList(GetPageRows(objdataset.Tables[0], currpage, pagesize, ref jr), ref jr);
+        }
+
+        private static bool SetUserList(IEnumerable<DataRow> rows, ref JsonResult jr)
+        {
             UserList strlist = new UserList();
-            foreach (DataRow row in GetPageRows(objdataset.Tables[0], currpage, pagesize, ref jr))
+            foreach (DataRow row in rows)
             {
                 strlist.infolist.Add(ReadUser(row));
             }
