@@ -1,3 +1,5 @@
+using System.Net;
+using Newtonsoft.Json.Linq;
 using velvoTix;
 using Xunit;
 
@@ -31,6 +33,19 @@ namespace Tests
             Assert.Equal("nm", Mode(0, 0, 0));
             Assert.Equal("am", Mode(100, 0, 8));
             Assert.Equal("st", Mode(100, 10, 0));
+        }
+
+        [Fact]
+        public void UploadsNeedLogin()
+        {
+            string cookie = DeviceTests.Login("admin", "123456");
+            Assert.Equal(0, (int)JObject.Parse(AjaxProcess.UploadHandler("/upload", "root\\upload\\good.png", "", cookie))["result"]);
+            Assert.Equal(4004, (int)JObject.Parse(AjaxProcess.UploadHandler("/upload", "root\\upload\\bad.png", "", ""))["result"]);
+            Assert.Equal(4004, (int)JObject.Parse(AjaxProcess.UploadsoundHandler("/uploadsound", "root\\upload\\bad.wav", "", ""))["result"]);
+            AjaxProcess.ReqHandler("/ajax", "{}", "cmd=savebigscreen", cookie);
+            JObject r = JObject.Parse(AjaxProcess.ReqHandler("/ajax", "", "cmd=getbigscreen", ""));
+            Assert.Equal("upload/good.png", (string)r["data"]["gn_logo"]);
+            Assert.Equal("", (string)r["data"]["st_soundfile"]);
         }
 
         [Fact]

@@ -182,6 +182,13 @@ namespace Tests
 
             Cookie = Login("admin", "123456");
             Assert.Equal(2, Ajax("cmd=getdeviclist&keyword=600")["data"]["infolist"].Count());
+
+            //另一个超级管理员也看到自己的设备
+            Ajax("cmd=adduser", "{\"admin_name\":\"adm2\",\"admin_pwd\":\"pw\",\"admin_role\":\"2\"}");
+            Upload(6003);
+            Cookie = Login("adm2", "pw");
+            Ajax("cmd=editdevice_1", "{\"id\":" + Device("6003")["id"] + "}");
+            Assert.Contains("6003", Ajax("cmd=getsummarydevicinfos")["data"]["infolist"].Select(d => (string)d["SN"]));
         }
     }
 }

@@ -59,6 +59,19 @@ namespace Tests
             Assert.Equal("Export/" + name, (string)r["data"]["excelurl"]);
             Assert.True(File.Exists(Config.GetSaveFilePath() + "\\wdata_en\\Export\\" + name));
 
+            //写不了文件时不给下载地址
+            string export = Config.GetSaveFilePath() + "\\wdata_en\\Export";
+            Directory.Delete(export, true);
+            File.WriteAllText(export, "");
+            try
+            {
+                Assert.Null((string)Ajax("cmd=getdayreport", Query(today, 1))["data"]["excelurl"]);
+            }
+            finally
+            {
+                File.Delete(export);
+            }
+
             Assert.Equal(304, (int)Ajax("cmd=getdayreport", Query(today, 0).Replace("\"nStartMonth\":\"" + today.Month, "\"nStartMonth\":\"13"))["result"]);
         }
 
@@ -89,10 +102,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TransactionHoldsBatchUntilEndTrans()
+        {
+            System.Data.SqliteHelper batch = new System.Data.SqliteHelper(Config.AppConfig.DatabaseFile, false), other = new System.Data.SqliteHelper(Config.AppConfig.DatabaseFile, false);
+            other.ExecuteSql("create table tx (a INTEGER)");
+            batch.BegenTrans();
+            Assert.Equal("", batch.ExecuteSql("insert into tx values (1)"));
+            Assert.Equal("", batch.ExecuteSql("insert into tx values (2)"));
+            Assert.False(other.CheckFiedld("select * from tx"));
+            batch.EndTrans();
+            System.Data.DataSet ds;
+            other.ExecDataSet("select count(*) from tx", out ds);
+            Assert.Equal(2L, ds.Tables[0].Rows[0][0]);
+        }
+
+        [Fact]
         public void SummariesAndTodayCounts()
         {
             JToken shop = Ajax("cmd=getsummaryshopinfos")["data"]["infolist"].Single();
-            Assert.Equal("R1", (string)shop["shop_name"]);
+            Assert.Equal("Rep", (string)shop["shop_name"]);
             Assert.Equal(2, (int)shop["shop_device_cnt"]);
             Assert.Equal(6, (int)shop["day_in"]);
             Assert.Equal(1, (int)shop["day_out"]);

@@ -16,7 +16,9 @@ namespace Tests
         public void CommandFrames()
         {
             Assert.Equal("AA00400CC0A80114C0A80101C0A801019D55", new Command().GetNotDHCPSet("192.168.1.20", "192.168.1.1", "192.168.1.1"));
-            Assert.Equal("AA0023061805060E07096A55", new Command().SetTime(new DateTime(2024, 5, 6, 14, 7, 9)));
+            Command c = new Command();
+            Assert.Equal("AA0023061805060E07096A55", c.SetTime(new DateTime(2024, 5, 6, 14, 7, 9)));
+            Assert.Equal("AA0023002355", c.GetTime());
             Assert.Equal("AA00310811003830383020205A55", new Command().DownloadNetmode_pro(1, 1, 8080, false));
             Assert.Equal("AA0025100031302E302E302E35202020202020209555", new Command().DownloadSet_HostIp("10.0.0.5", 0));
         }

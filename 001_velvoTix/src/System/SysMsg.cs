@@ -46,9 +46,6 @@ namespace System
             {
                 String msg = listMsg[0];
                 listMsg.RemoveAt(0);
-                // This writes the entry to the log file a second time; AddMsg already appended it
-                // once.
-                SaveLog(msg + "\r\n");
                 return msg + "\r\n";
             }
             else

@@ -856,11 +856,12 @@ namespace velvoTix
                     row[timestr] = objList.infolist[i].data_time;
                     table.Rows.Add(row);
                 }
-                ExportExcel(table, Rootpath + "\\Export");
-                // The name and relative URL are set even if ExportExcel failed, because that
-                // method swallows its exceptions.
-                objList.excelname = table.TableName + ".xls";
-                objList.excelurl = "Export/" + table.TableName + ".xls";
+                // The name and relative URL are set only when the file was written.
+                if (ExportExcel(table, Rootpath + "\\Export"))
+                {
+                    objList.excelname = table.TableName + ".xls";
+                    objList.excelurl = "Export/" + table.TableName + ".xls";
+                }
             }
         }
 
@@ -873,7 +874,7 @@ namespace velvoTix
         /// </summary>
         /// <param name="dt"></param>
         /// <param name="exportpath"></param>
-        public static void ExportExcel(DataTable dt, string exportpath)
+        public static bool ExportExcel(DataTable dt, string exportpath)
         {
             try
             {
@@ -947,9 +948,12 @@ namespace velvoTix
                 sheet = null;
                 workbook = null;
             }
-            catch (Exception )
+            catch (Exception ex)
             {
+                DataCenter.SaveToLogFile("excel " + ex.Message);
+                return false;
             }
+            return true;
         }
 
         /// <summary>

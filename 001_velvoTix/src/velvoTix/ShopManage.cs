@@ -106,10 +106,10 @@ namespace velvoTix
             //添加记录
             int id = 0;
             strSql = "insert into t_shop ";
-            strSql += "( Fshop_code,Fshop_name,Fshop_admin,Fshop_address,Fshop_phone,Fcreate_employee,Fcreate_time,Flounge_status,Fstart_time,Fend_time,Fcreate_employee_Id,Fcreate_employee)";
+            strSql += "( Fshop_code,Fshop_name,Fshop_admin,Fshop_address,Fshop_phone,Fcreate_employee,Fcreate_time,Flounge_status,Fstart_time,Fend_time,Fcreate_employee_Id)";
             strSql += " values (";            
-            strSql += string.Format(" '{1}','{2}','{3}','{4}','{5}','{6}','{7}',0,'00:00:00','23:59:59',{8},'{9}'",
-                id, SqlText(info.nShopCode), SqlText(info.nShopName), SqlText(info.nShopAdmin), SqlText(info.nShopAddress), SqlText(info.nShopPhone), UserManage.currUserInfo.nLoginAccount, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),UserManage.currUserInfo.userid,UserManage.currUserInfo.username);
+            strSql += string.Format(" '{1}','{2}','{3}','{4}','{5}','{6}','{7}',0,'00:00:00','23:59:59',{8}",
+                id, SqlText(info.nShopCode), SqlText(info.nShopName), SqlText(info.nShopAdmin), SqlText(info.nShopAddress), SqlText(info.nShopPhone), UserManage.currUserInfo.nLoginAccount, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),UserManage.currUserInfo.userid);
             strSql += ")";
             string errmsg = objHelper.ExecuteSql(strSql); //插入成功返回""
             if (!string.IsNullOrEmpty(errmsg))
@@ -140,8 +140,8 @@ namespace velvoTix
                 jr.msg = "用户ID已经存在 不能重复！";
                 return false;
             }
-            strSql = "update   t_shop set Fshop_code='{0}',Fshop_name='{1}',Fshop_admin='{2}',Fshop_address='{3}',Fshop_phone='{4}',Fcreate_employee='{5}',Fcreate_time='{6}' where Fshop_id='"+SqlText(shopid)+"'";
-            strSql = string.Format(strSql,SqlText(info.nShopCode), SqlText(info.nShopName), SqlText(info.nShopAdmin), SqlText(info.nShopAddress), SqlText(info.nShopPhone), UserManage.currUserInfo.nLoginAccount, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+            strSql = "update   t_shop set Fshop_code='{0}',Fshop_name='{1}',Fshop_admin='{2}',Fshop_address='{3}',Fshop_phone='{4}' where Fshop_id='"+SqlText(shopid)+"'";
+            strSql = string.Format(strSql,SqlText(info.nShopCode), SqlText(info.nShopName), SqlText(info.nShopAdmin), SqlText(info.nShopAddress), SqlText(info.nShopPhone));
 
             string errmsg = objHelper.ExecuteSql(strSql); //更新成功返回""
             if (!string.IsNullOrEmpty(errmsg))

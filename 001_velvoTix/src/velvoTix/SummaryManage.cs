@@ -70,10 +70,10 @@ namespace velvoTix
                 //别人的设备
                 sql = "select Fmember_id,Fcreate_employee_Id,Fentrance_name, Fshop_code,Location,SN,ir_batpercent,batpercent,Last_time,losefocus from registry    left join t_members  "; 
                 sql +=" on t_members.Fmember_id = registry.Fadmin_id  where   (registry.Fadmin_id=t_members.Fmember_id or registry.Fadmin_id="+ UserManage.currUserInfo.userid 
-                +") and (t_members.Fcreate_employee_Id=" + UserManage.currUserInfo.userid + ")"; 
+                +") and (t_members.Fcreate_employee_Id=" + UserManage.currUserInfo.userid + " or registry.Fadmin_id=@uid)"; 
             }
             
-            string errmsg = objHelper.ExecDataSet(sql, out DataSet objdataset);
+            string errmsg = objHelper.ExecDataSet(sql, out DataSet objdataset, new System.Data.SQLite.SQLiteParameter("@uid", UserManage.currUserInfo.userid));
             if (errmsg != "")
             {
                 jr.result = 305;
@@ -177,7 +177,7 @@ namespace velvoTix
             {
                 SummaryShopInfo info = new SummaryShopInfo();
                 info.num = 0;
-                info.shop_name = DataCenter.DbConvertToString(objdataset.Tables[0].Rows[i]["shopcode"]);
+                info.shop_name = DataCenter.DbConvertToString(objdataset.Tables[0].Rows[i]["shopname"]);
                 info.shop_device_cnt = DataCenter.DbConvertToInt(objdataset.Tables[0].Rows[i]["devcount"]);           
                 info.day_in = DataCenter.DbConvertToInt(objdataset.Tables[0].Rows[i]["din"]);
                 info.day_out = DataCenter.DbConvertToInt(objdataset.Tables[0].Rows[i]["dout"]);

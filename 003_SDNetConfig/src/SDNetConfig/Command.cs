@@ -59,6 +59,7 @@ namespace SDNetConfig
         public string GetTime()
         {
             Cmd = 0x23;
+            Data = "";
             return GetCmdData();
         }
         public string SetPCIndex(int index)

@@ -133,25 +133,25 @@ namespace System.Data
         }
 
         /// <summary>
-        /// 开启显式事务，用于批量数据处理
+        /// 开启显式事务，用于批量数据处理；失败时返回错误信息
         /// </summary>
-        public void BegenTrans()
+        public string BegenTrans()
         {
-            using (SQLiteConnection conn = new SQLiteConnection(connStr))
+            SQLiteConnection conn = new SQLiteConnection(connStr);
+            try
             {
-                try
-                {
-                    conn.Open();
-                    // The connection is disposed when this using block ends, so the stored
-                    // transaction belongs to a closed connection, and commands run through
-                    // ExecuteSql do not take part in it.
-                    sTrans = conn.BeginTransaction();
-                }
-                catch (Exception ex)
-                {
-                    String a = ex.Message;
-                }
+                conn.Open();
+                // The connection stays open until EndTrans, and this instance's ExecuteSql runs
+                // its commands in the transaction.
+                sTrans = conn.BeginTransaction();
+                isBegenTrans = true;
             }
+            catch (Exception ex)
+            {
+                conn.Dispose();
+                return ex.Message;
+            }
+            return "";
         }
 
         /// <summary>
@@ -161,7 +161,17 @@ namespace System.Data
         {
             if (sTrans != null)
             {
-                sTrans.Commit();
+                SQLiteConnection conn = sTrans.Connection;
+                try
+                {
+                    sTrans.Commit();
+                }
+                finally
+                {
+                    conn.Dispose();
+                    sTrans = null;
+                    isBegenTrans = false;
+                }
             }
         }
 
@@ -176,8 +186,11 @@ namespace System.Data
                 String retStr = "";
                 try
                 {
-                    conn.Open();
-                    DbCommand cmd = conn.CreateCommand();
+                    // Between BegenTrans and EndTrans the command runs on the transaction's
+                    // connection.
+                    if (!isBegenTrans)
+                        conn.Open();
+                    DbCommand cmd = isBegenTrans ? sTrans.Connection.CreateCommand() : conn.CreateCommand();
                     cmd.CommandText = sqlStr;
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.AddRange(parameters);

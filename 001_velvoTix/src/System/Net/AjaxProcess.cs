@@ -20,7 +20,13 @@ namespace System.Net
 
             string filename = global::System.IO.Path.GetFileName(body);
 
-            if (!string.IsNullOrEmpty(filename))
+            //须已登录，同 savebigscreen
+            velvoTix.JsonResult login = JsonConvert.DeserializeObject<velvoTix.JsonResult>(ReqHandler(url, "", "cmd=getcurruser&" + querystring, cookie));
+            if (login.result != 0)
+            {
+                jsonResult = login;
+            }
+            else if (!string.IsNullOrEmpty(filename))
             {
                 velvoTix.SettingBigScreen.SetSoundFile(filename);
                 jsonResult.result = 0;
@@ -50,7 +56,13 @@ namespace System.Net
 
             string filename = global::System.IO.Path.GetFileName(body);
 
-            if (!string.IsNullOrEmpty(filename))
+            //须已登录，同 savebigscreen
+            velvoTix.JsonResult login = JsonConvert.DeserializeObject<velvoTix.JsonResult>(ReqHandler(url, "", "cmd=getcurruser&" + querystring, cookie));
+            if (login.result != 0)
+            {
+                jsonResult = login;
+            }
+            else if (!string.IsNullOrEmpty(filename))
             {
                 velvoTix.SettingBigScreen.SetLogoFile(filename);
                 jsonResult.result = 0;
@@ -292,9 +304,10 @@ namespace System.Net
                                     velvoTix.UserManage.AddUser(result1.admin_name, result1.admin_pwd, result1.admin_role, ref  jsonResult);
                                 }
                             }
-                            catch (Exception)
-                            { 
-
+                            catch (Exception ex)
+                            {
+                                jsonResult.result = 2;
+                                jsonResult.msg = ex.Message;
                             }
                         }
                         break; 
