@@ -114,6 +114,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TopImageIsNotSqueezedAfterTheFormShrinks()
+        {
+            // Red on the left 5 px of a top image 20 px high, drawn at the 30 px corner height.
+            // Growing the form widens the image; after it shrinks the red must still be 5 px wide.
+            Bitmap top = new Bitmap(10, 20);
+            using (Graphics g = Graphics.FromImage(top)) g.FillRectangle(Brushes.Red, 0, 0, 5, 20);
+            using (TestForm f = new TestForm { SkinTopImage = top })
+            using (Bitmap big = new Bitmap(600, 500), shot = new Bitmap(300, 200))
+            {
+                f.Size = big.Size;
+                f.DrawToBitmap(big, new Rectangle(Point.Empty, big.Size));
+                f.Size = shot.Size;
+                f.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
+                Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(10 + 4, 2).ToArgb());
+            }
+        }
+
+        [Fact]
         public void SkinButtomShowsImageOnMouseEvents()
         {
             Bitmap normal = new Bitmap(2, 2), focus = new Bitmap(2, 2), down = new Bitmap(2, 2);

@@ -486,10 +486,11 @@ namespace Skin.SkinFrom
                 // or reaches the client area.
                 case 0x84:
                     #region 坐标信息
-                    int lparam = m.LParam.ToInt32();
-                    // The low word of LParam is the screen X and the high word the screen Y. They
-                    // are converted to client coordinates before any test below.
-                    Point point = new Point(lparam & 65535, lparam >> 16);
+                    long lparam = m.LParam.ToInt64();
+                    // The low word of LParam is the screen X and the high word the screen Y, each a
+                    // signed 16-bit value (negative left of or above the primary monitor). They are
+                    // converted to client coordinates before any test below.
+                    Point point = new Point((short)(lparam & 65535), (short)((lparam >> 16) & 65535));
                     point = PointToClient(point);
                     // Start as HTCLIENT (1), so points below the title band and away from the
                     // edges act as plain client area.
@@ -565,15 +566,15 @@ namespace Skin.SkinFrom
                     break;
                 #region 最大化时候不遮挡任务栏
                 // WM_GETMINMAXINFO. The maximized size is clamped to the working area of the
-                // form's screen, so a maximized window leaves the taskbar visible. MaxPosition (0,
-                // 0) puts it at the top-left corner.
+                // form's screen, so a maximized window leaves the taskbar visible. MaxPosition is
+                // the working area's offset from the screen's top-left corner.
                 case 0x24:
                     // The struct is read from LParam, edited and written back with StructureToPtr.
                     // The base handler is not called, so these are the values Windows uses.
                     MinAndMaxInfo MinMax = (MinAndMaxInfo)System.Runtime.InteropServices.Marshal.PtrToStructure(m.LParam, typeof(MinAndMaxInfo));
                     Rectangle Rt = Screen.GetWorkingArea(this);
-                    MinMax.MaxPosition.X = 0;
-                    MinMax.MaxPosition.Y = 0;
+                    MinMax.MaxPosition.X = Rt.X - Screen.FromControl(this).Bounds.X;
+                    MinMax.MaxPosition.Y = Rt.Y - Screen.FromControl(this).Bounds.Y;
                     MinMax.MaxTrackSize.Width = Rt.Width;
                     MinMax.MaxTrackSize.Height = Rt.Height;
                     // The minimum width is MaxWidth, which only SkinFrom_Paint computes; before
@@ -684,13 +685,13 @@ namespace Skin.SkinFrom
                 if (_TopImage.Width < F.Width - _LiftTopImage.Width - _RightTopImage.Width)
                 {
                     // The stored top image is replaced by a widened copy, and the property returns
-                    // that copy afterwards. It only grows; when the gap later shrinks, the whole
-                    // wider bitmap is scaled into the narrower gap.
+                    // that copy afterwards. It only grows; when the gap later shrinks, only its
+                    // left part that fits the gap is drawn.
                     _TopImage = ImageAddWidth(_TopImage, new Size(F.Width - _LiftTopImage.Width - _RightTopImage.Width, _TopImage.Height), _TopImageRect);
                 }
-                // The source is the whole bitmap and the destination is the gap between the two
-                // top corners, at the top-left corner's height.
-                DrawFormImage(g, _TopImage, new Rectangle[] { new Rectangle(0,0,_TopImage.Width,_TopImage.Height),
+                // The source is the bitmap's left part as wide as the gap and the destination is
+                // the gap between the two top corners, at the top-left corner's height.
+                DrawFormImage(g, _TopImage, new Rectangle[] { new Rectangle(0,0,F.Width - _LiftTopImage.Width - _RightTopImage.Width,_TopImage.Height),
                     new Rectangle(_LiftTopImage.Width, 0, F.Width - _LiftTopImage.Width - _RightTopImage.Width, _LiftTopImage.Height) });
 
             }
@@ -702,7 +703,7 @@ namespace Skin.SkinFrom
                     _BottonImage = ImageAddWidth(_BottonImage, new Size(F.Width - _LeftBottonImage.Width - _RightBottonImage.Width, _BottonImage.Height), _BottonImageRect);
                 }
 
-                DrawFormImage(g, _BottonImage, new Rectangle[] { new Rectangle(0,0,_BottonImage.Width,_BottonImage.Height),
+                DrawFormImage(g, _BottonImage, new Rectangle[] { new Rectangle(0,0,F.Width - _LeftBottonImage.Width - _RightBottonImage.Width,_BottonImage.Height),
                     new Rectangle(_LeftBottonImage.Width, F.Height - _BottonImage.Height, F.Width - _LeftBottonImage.Width - _RightBottonImage.Width, _BottonImage.Height) });
 
 
@@ -716,7 +717,7 @@ namespace Skin.SkinFrom
                 {
                     _LeftImage = ImageAddHeight(_LeftImage, new Size(_LeftImage.Width, F.Height - _LiftTopImage.Height - _LeftBottonImage.Height), _LeftImageRect);
                 }
-                DrawFormImage(g, _LeftImage, new Rectangle[] { new Rectangle(0, 0, _LeftImage.Width, _LeftImage.Height),
+                DrawFormImage(g, _LeftImage, new Rectangle[] { new Rectangle(0, 0, _LeftImage.Width, F.Height - _LiftTopImage.Height - _LeftBottonImage.Height),
                     new Rectangle(0, _LiftTopImage.Height, _LeftImage.Width, F.Height - _LiftTopImage.Height - _LeftBottonImage.Height) });
 
             }
@@ -727,7 +728,7 @@ namespace Skin.SkinFrom
                 {
                     _RightImage = ImageAddHeight(_RightImage, new Size(_RightImage.Width, F.Height - _RightTopImage.Height - _RightBottonImage.Height), _RightImageRect);
                 }
-                DrawFormImage(g, _RightImage, new Rectangle[] { new Rectangle(0, 0, _RightImage.Width, _RightImage.Height),
+                DrawFormImage(g, _RightImage, new Rectangle[] { new Rectangle(0, 0, _RightImage.Width, F.Height - _RightTopImage.Height - _RightBottonImage.Height),
                     new Rectangle(F.Width - _RightImage.Width, _RightTopImage.Height, _RightImage.Width, F.Height - _RightTopImage.Height - _RightBottonImage.Height) });
 
 
@@ -761,7 +762,9 @@ namespace Skin.SkinFrom
             // The title starts right of the icon plus SkinFormText.X and is centred vertically on
             // the icon box. With icon height 20 at Y 5 and text 12 px high, Y = (20 - 12) / 2 + 5
             // = 9. SkinFormText.Y is not used here.
-            g.DrawString(this.Text, drawFont, new SolidBrush(this.ForeColor), new Point(_DrawIcon.X + _DrawIcon.Width + _FormText.X, (_DrawIcon.Height - sWh.Height) / 2 + _DrawIcon.Y));
+            using (SolidBrush drawBrush = new SolidBrush(this.ForeColor))
+                g.DrawString(this.Text, drawFont, drawBrush, new Point(_DrawIcon.X + _DrawIcon.Width + _FormText.X, (_DrawIcon.Height - sWh.Height) / 2 + _DrawIcon.Y));
+            drawFont.Dispose();
 
             // With the default icon rect (X 8, width 20), a text offset of 5 and a 60 px title,
             // this adds 8 + 20 + 5 + 5 + 60 = 98. The close button and the visible
@@ -915,7 +918,9 @@ namespace Skin.SkinFrom
                 {
                     if (g != null) g.Dispose();
                 }
+                TemporaryBitmap.Dispose();
                 TemporaryBitmap = new Bitmap(Tpimage);
+                Tpimage.Dispose();
             }
             Bitmap Result = new Bitmap(S.Width,S.Height);
             Graphics TPGraphics1 = Graphics.FromImage(Result);
@@ -929,6 +934,7 @@ namespace Skin.SkinFrom
             finally
             {
                 if (TPGraphics1 != null) TPGraphics1.Dispose();
+                TemporaryBitmap.Dispose();
             }
 
             return Result;
@@ -962,7 +968,9 @@ namespace Skin.SkinFrom
                     g.DrawImage(TemporaryBitmap, new Rectangle(0, 0, TemporaryBitmap.Width, TemporaryBitmap.Height), new Rectangle(0, 0, TemporaryBitmap.Width, TemporaryBitmap.Height), GraphicsUnit.Pixel);
                     g.DrawImage(TemporaryBitmap, new Rectangle(0, TemporaryBitmap.Height, TemporaryBitmap.Width, TemporaryBitmap.Height), new Rectangle(0, 0, TemporaryBitmap.Width, TemporaryBitmap.Height), GraphicsUnit.Pixel);
                 }
+                TemporaryBitmap.Dispose();
                 TemporaryBitmap = new Bitmap(Tpimage);
+                Tpimage.Dispose();
             }
 
             Bitmap Result = new Bitmap(S.Width, S.Height);
@@ -975,6 +983,7 @@ namespace Skin.SkinFrom
             finally
             {
                 if (TPGraphics1 != null) TPGraphics1.Dispose();
+                TemporaryBitmap.Dispose();
             }
 
             return Result;
@@ -991,9 +1000,10 @@ namespace Skin.SkinFrom
 
         #region 窗体圆角
         /// <summary>
-        /// Every Invalidate, including each Skin* setter, rebuilds the window region. The +1 on
-        /// width and height is needed because CreateRoundRectRgn leaves out the right and bottom
-        /// edges. _FilletSize is the width and height of the corner ellipse.
+        /// Every Invalidate, including each Skin* setter, rebuilds the window region, or clears it
+        /// when SkinIsFillet is false. The +1 on width and height is needed because
+        /// CreateRoundRectRgn leaves out the right and bottom edges. _FilletSize is the width and
+        /// height of the corner ellipse.
         /// </summary>
         protected override void OnInvalidated(InvalidateEventArgs e)
         {
@@ -1001,6 +1011,11 @@ namespace Skin.SkinFrom
             {
                 SetWindowRgn(this.Handle, CreateRoundRectRgn(0, 0, this.ClientRectangle.Width + 1, this.ClientRectangle.Height + 1, _FilletSize, _FilletSize), true);
             }
+            else
+            {
+                SetWindowRgn(this.Handle, 0, true);
+            }
+            base.OnInvalidated(e);
         }
         #endregion
 
