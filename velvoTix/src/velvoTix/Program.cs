@@ -27,9 +27,8 @@ namespace velvoTix
             }
             Config.AppConfig = Config.LoadConfig();
             string failMsg = "";
-            string ConnectDatabase = "kldatabase.db";
             // The database file name is fixed here and replaces whatever the loaded config held.
-            Config.AppConfig.DatabaseFile = ConnectDatabase;
+            Config.AppConfig.DatabaseFile = "kldatabase.db";
             SqliteHelper.CreateDB(Config.AppConfig.DatabaseFile, false);
 
 

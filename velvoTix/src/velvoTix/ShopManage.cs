@@ -182,17 +182,15 @@ namespace velvoTix
         {
             SqliteHelper objHelper = new SqliteHelper(Config.AppConfig.DatabaseFile, false);
 
-            string tmppage = currpage;
             int currentpage = 0;
-            int.TryParse(tmppage, out currentpage);
+            int.TryParse(currpage, out currentpage);
             if (currentpage == 0)
             {
                 currentpage = 1;
             }
 
-            tmppage = pagesize;
             int pagesizeint = 0;
-            int.TryParse(tmppage, out pagesizeint);
+            int.TryParse(pagesize, out pagesizeint);
             if (pagesizeint == 0)
             {
                 pagesizeint = defaultPageSize;
@@ -306,17 +304,8 @@ namespace velvoTix
         {
             SqliteHelper objHelper = new SqliteHelper(Config.AppConfig.DatabaseFile, false);
 
-            string tmppage = "1";// currpage;
-            int currentpage = 0;
-            int.TryParse(tmppage, out currentpage);
-
-            tmppage = "1";// pagesize;
-            int pagesizeint = 0;
-            int.TryParse(tmppage, out pagesizeint);
-            if (pagesizeint == 0)
-            {
-                pagesizeint = defaultPageSize;
-            }
+            int currentpage = 1;
+            int pagesizeint = 1;
 
             string strSql = "";
             strSql = "select   * from t_shop ";

@@ -14,8 +14,6 @@ namespace System.Net
         /// </summary>
         public static string UploadsoundHandler(string url, string body, string querystring, string cookie)
         {
-            System.Object result = null;
-
             velvoTix.JsonResult jsonResult = new velvoTix.JsonResult();
 
             string filename = global::System.IO.Path.GetFileName(body);
@@ -36,13 +34,7 @@ namespace System.Net
                 jsonResult.result = -1;
             }
 
-            if (result == null)
-            {
-                result = jsonResult;
-            }
-
-
-            return JsonConvert.SerializeObject(result);
+            return JsonConvert.SerializeObject(jsonResult);
         }
 
         /// <summary>
@@ -50,8 +42,6 @@ namespace System.Net
         /// </summary>
         public static string UploadHandler(string url, string body, string querystring, string cookie)
         {
-            System.Object result = null;
-
             velvoTix.JsonResult jsonResult = new velvoTix.JsonResult();
 
             string filename = global::System.IO.Path.GetFileName(body);
@@ -72,19 +62,11 @@ namespace System.Net
                 jsonResult.result = -1;
             }
 
-            if (result == null)
-            {
-                result = jsonResult;
-            }
-
-
-            return JsonConvert.SerializeObject(result);
+            return JsonConvert.SerializeObject(jsonResult);
         }
 
         public static string ReqHandler(string url, string body, string querystring, string cookie)
         {
-            System.Object result = null;
-
             velvoTix.JsonResult jsonResult = new velvoTix.JsonResult();
 
             velvoTix.MyHttpRequest req = new velvoTix.MyHttpRequest(querystring, body, cookie);
@@ -493,14 +475,7 @@ namespace System.Net
                 }
             }
 
-            if (result == null)
-            {
-                result = jsonResult;
-            }
-
-            string strRes = JsonConvert.SerializeObject(result);
-
-            return strRes;
+            return JsonConvert.SerializeObject(jsonResult);
         }
 
 
