@@ -38,8 +38,8 @@ namespace System
             if (listMsg.Count <= 0)
                 return "";
             System.Text.StringBuilder sd = new System.Text.StringBuilder();
-            int id = listMsg.Count;
-            for (int i = 0; i < id; i++)
+            int count = listMsg.Count;
+            for (int i = 0; i < count; i++)
             {
                 string s = listMsg[0];//索引为0 
                 listMsg.RemoveAt(0);//然后从索引为多少的开始删 一次 为0 多次全部为0 

@@ -175,12 +175,12 @@ namespace System
             }
         }
 
-        public static String GetLogFileList(int year, int mouth)
+        public static String GetLogFileList(int year, int month)
         {
             String r = "";
             // The pattern is the month prefix, e.g. year 2023 and 7 give "202307*.log"; the result
             // is a comma-joined list of bare names such as "20230701,20230702".
-            String[] files = Directory.GetFiles(GetCurrLogDirectory(), year.ToString("0000") + mouth.ToString("00") + "*.log");
+            String[] files = Directory.GetFiles(GetCurrLogDirectory(), year.ToString("0000") + month.ToString("00") + "*.log");
             for (int i = 0; i < files.Length; i++)
             {
                 if (i == 0)

@@ -95,7 +95,7 @@ namespace velvoTix
             }
             // Midnight of the reading's day, so every reading for one device and day shares a
             // single stored Fdate.
-            DateTime time1 = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
+            DateTime day_start = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
             // The table is chosen by the clock's current year, not by the year of Fdate.
             string tablename = "t_sumday_" + DateTime.Now.ToString("yyyy");
             string sql = string.Format("select * from {0} ", tablename);
@@ -140,7 +140,7 @@ namespace velvoTix
                 // The Guid is written as 32 uppercase hex digits with no dashes, which fits the
                 // varchar(40) UNIQUE Fuid column.
                 string id = Guid.NewGuid().ToString("N").ToUpper();
-                sql1 = string.Format(sql1, id, SqlText(sn), time1.ToString("yyyy-MM-dd HH:mm:ss"), data_in, data_out, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), data_version);
+                sql1 = string.Format(sql1, id, SqlText(sn), day_start.ToString("yyyy-MM-dd HH:mm:ss"), data_in, data_out, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), data_version);
             }
 
             // A failed write is only logged, so the caller never learns the reading was lost.
@@ -171,7 +171,7 @@ namespace velvoTix
                 return;
             }
             // Midnight of the reading's day is the value stored as Fdate for new rows.
-            DateTime time1 = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
+            DateTime day_start = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
             // The table follows the year of the reading.
             string tablename = "t_sumday_" + time.ToString("yyyy");
             string sql = string.Format("select * from {0} ", tablename);
@@ -215,7 +215,7 @@ namespace velvoTix
                 sql1 += @"'{0}','{1}','{2}',{3},{4} ,'{5}' ,{6} ";
                 sql1 += @")";
                 string id = Guid.NewGuid().ToString("N").ToUpper();
-                sql1 = string.Format(sql1, id, SqlText(sn), time1.ToString("yyyy-MM-dd HH:mm:ss"), data_in, data_out, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), data_version);
+                sql1 = string.Format(sql1, id, SqlText(sn), day_start.ToString("yyyy-MM-dd HH:mm:ss"), data_in, data_out, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), data_version);
             }
 
             // Write errors are only logged.
@@ -248,7 +248,7 @@ namespace velvoTix
             // reads t_sumday_2023.
             string sumday_tablename = "t_sumday_" + start_time.ToString("yyyy");
             DateTime end_time = start_time.AddMonths(1);
-            DateTime time1 = start_time;
+            DateTime report_start = start_time;
 
             // A shop or entrance id of "0" means no filter. It is cleared on the caller's object
             // too, because info is shared.
@@ -398,7 +398,7 @@ namespace velvoTix
             }
             // Writes the .xls only when downexcel is 1. For example, March 2024 gives
             // MonthData_202403.
-            DoExportExce(info.downexcel, string.Format("MonthData_{0:yyyyMM}", time1), ref outrl);
+            DoExportExce(info.downexcel, string.Format("MonthData_{0:yyyyMM}", report_start), ref outrl);
             jr.data = outrl;
             jr.result = 0;
             jr.SetOKCode();
@@ -428,7 +428,7 @@ namespace velvoTix
                 jr.msg = "End Datettime error/结束日期格式不正确";
                 return false;
             }
-            DateTime time1 = start_time;
+            DateTime report_start = start_time;
             string sql = "";
             sql = "select * from registry left join t_visitors ";
             sql += " on registry.SN=t_visitors.Fdevice_sn ";
@@ -533,7 +533,7 @@ namespace velvoTix
             }
             // The file name follows the original start date, before rounding, for example
             // DayData_20240305.
-            DoExportExce(info.downexcel, string.Format("DayData_{0:yyyyMMdd}", time1), ref outrl);
+            DoExportExce(info.downexcel, string.Format("DayData_{0:yyyyMMdd}", report_start), ref outrl);
             jr.data = outrl;
             jr.result = 0;
             jr.SetOKCode();
@@ -555,7 +555,7 @@ namespace velvoTix
                 return false;
             }
             DateTime end_time = start_time.AddMonths(1);
-            DateTime time1 = start_time;
+            DateTime report_start = start_time;
 
             // "0" means all shops or all entrances. Clearing it also changes the caller's object.
             if (info.nShopId == "0")
@@ -654,7 +654,7 @@ namespace velvoTix
                 outrl.infolist.Add(it);
                 start_time = start_time.AddDays(1);
             }
-            DoExportExce(info.downexcel, string.Format("MonthData_{0:yyyyMM}", time1), ref outrl);
+            DoExportExce(info.downexcel, string.Format("MonthData_{0:yyyyMM}", report_start), ref outrl);
             jr.data = outrl;
             jr.result = 0;
             jr.SetOKCode();
@@ -687,7 +687,7 @@ namespace velvoTix
             {
                 info.nEntranceId = "";
             }
-            DateTime time1 = start_time;
+            DateTime report_start = start_time;
             string sql = "";
 
             sql = "select * from registry left join t_visitors ";
@@ -733,10 +733,10 @@ namespace velvoTix
             ReporList outrl = new ReporList();
             // The loop walks month by month until the year changes, giving exactly 12 iterations.
             start_time = new DateTime(start_time.Year, 1, 1, 0, 0, 0);
-            int start_m = start_time.Year;
+            int start_y = start_time.Year;
             while (true)
             {
-                if (start_time.Year != start_m)
+                if (start_time.Year != start_y)
                     break;
                 QueryReportInfo it = new QueryReportInfo();
                 it.sn = "--";
@@ -774,7 +774,7 @@ namespace velvoTix
                 outrl.infolist.Add(it);
                 start_time = start_time.AddMonths(1);
             }
-            DoExportExce(info.downexcel, string.Format("YearData_{0:yyyy}", time1), ref outrl);
+            DoExportExce(info.downexcel, string.Format("YearData_{0:yyyy}", report_start), ref outrl);
             jr.data = outrl;
             jr.result = 0;
             jr.SetOKCode();
