@@ -903,7 +903,7 @@ namespace velvoTix
                         cell.CellStyle = textStyle;
                     }
                 }
-                string savepath, savePath;
+                string savepath, savefile;
                 savepath = Config.GetSaveFilePath();
                 savepath += "\\" + exportpath;
                 if (!Directory.Exists(savepath))
@@ -924,14 +924,14 @@ namespace velvoTix
                         DataCenter.SaveToLogFile("del excel" + ex.Message);
                     }
                 }
-                savePath = savepath + @"\" + dt.TableName + ".xls";
-                if (File.Exists(savePath))
+                savefile = savepath + @"\" + dt.TableName + ".xls";
+                if (File.Exists(savefile))
                 {
                     // FileMode.CreateNew throws if the file exists, so any leftover copy is
                     // removed first.
-                    File.Delete(savePath);
+                    File.Delete(savefile);
                 }
-                FileStream fs = new FileStream(savePath, FileMode.CreateNew, FileAccess.Write);
+                FileStream fs = new FileStream(savefile, FileMode.CreateNew, FileAccess.Write);
                 MemoryStream ms = new MemoryStream();
                 // The workbook is rendered to memory, and the bytes are then copied to the file
                 // stream.
